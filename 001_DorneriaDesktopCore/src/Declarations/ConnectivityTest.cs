@@ -1,0 +1,11 @@
+namespace Dorneria.Desktop.Core.Declarations
+{
+    /// <summary>
+    /// Outcome of a connectivity check, with free-text notes alongside the result.
+    /// </summary>
+    public class ConnectivityTest
+    {
+        public string result { get; set; } // SUCCESS or FAILED
+        public string notes { get; set; }
+    }
+}
