@@ -6,7 +6,7 @@ using System.Linq;
 using System.Threading.Tasks;
 
 using Dorneria.Desktop.Core.Declarations;
-using Dorneria.Desktop.Core.Declarations.NetworkEntities;
+using static Dorneria.Desktop.Core.Declarations.NetworkEntities;
 
 using Newtonsoft.Json;
 using RestSharp;

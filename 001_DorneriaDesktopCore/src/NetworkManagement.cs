@@ -7,11 +7,9 @@ using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Xml;
 using Dorneria.Desktop.Core.Declarations;
-using Dorneria.Desktop.Core.Declarations.NetworkEntities;
-using Dorneria.Desktop.Core.Declarations.ResponsesAndParameters;
+using static Dorneria.Desktop.Core.Declarations.NetworkEntities;
 using NativeWifi;
 using Newtonsoft.Json;
-using Dorneria.Desktop.Core.Declarations.SystemDiagnosticsEntities;
 using static NativeWifi.Wlan;
 using static NativeWifi.WlanClient;
 

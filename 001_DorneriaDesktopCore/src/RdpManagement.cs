@@ -488,7 +488,7 @@ namespace Dorneria.Desktop.Core
             MsRdpWebAccessLib.MsRdpClientShell oMsRdpClientShell = (MsRdpWebAccessLib.MsRdpClientShell)Activator.CreateInstance(System.Runtime.InteropServices.Marshal.GetTypeFromCLSID(new Guid("6A5B0C7C-5CCB-4F10-A043-B8DE007E1952")));
             if (oMsRdpClientShell.MsRdpWorkspace3 == null)
             {
-                ErrorHandling.LogInformation(ErrorHandling.Severity.Error, "RdpManagement.ConnectRdp", message: "Rdp workspace3 not found in device");
+                ErrorHandling.LogInformation(ErrorHandling.Severity.Error, "RdpManagement.ConnectRdp", notes: "Rdp workspace3 not found in device");
                 return LanguageSupport.GetStaticText("RDP_version_error");
             }
             oMsRdpClientShell.RdpFileContents = szRDPFileString;

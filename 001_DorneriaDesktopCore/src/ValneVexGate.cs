@@ -9,12 +9,8 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Web.UI;
 using Dorneria.Desktop.Core.Declarations;
-using Dorneria.Desktop.Core.Declarations.UserEntities;
-using Dorneria.Desktop.Core.Declarations.RequestsAndResponses.Session;
 using Newtonsoft.Json;
 using Task = System.Threading.Tasks.Task;
-using SystemDictionary = Dorneria.Desktop.Core.Declarations.SystemDictionary;
-using Dorneria.Desktop.Core.Declarations.ResponsesAndParameters;
 using System.Xml;
 using HtmlAgilityPack;
 

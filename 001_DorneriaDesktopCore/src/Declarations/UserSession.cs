@@ -1,4 +1,3 @@
-using Dorneria.Desktop.Core.Logging;
 using System;
 using System.Net;
 
