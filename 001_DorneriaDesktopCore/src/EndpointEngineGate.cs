@@ -38,6 +38,7 @@ namespace Dorneria.Desktop.Core
                         jSONResponse = new JavaScriptSerializer().Serialize(NetworkManagement.GetInterfacesInformation());
                         break;
                     case "doMfaEnrollment":
+                        RdpManagement.DoMfaEnrollment();
                         jSONResponse = emptyJSONAnswer();
                         break;
                     case "doLogin":

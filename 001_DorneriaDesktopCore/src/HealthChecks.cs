@@ -204,7 +204,7 @@ namespace Dorneria.Desktop.Core
                 {
                     try
                     {
-                        Task<HttpResponseMessage> responseMesxage = httpClient.GetAsync("https://healthcheck.example/testdown.php?ReturnUrl=%2F", HttpCompletionOption.ResponseContentRead);
+                        Task<HttpResponseMessage> responseMesxage = httpClient.GetAsync(GetBandwidthTestUrl().TrimEnd('/') + "/testdown.php?ReturnUrl=%2F", HttpCompletionOption.ResponseContentRead);
                         await responseMesxage;
 
                         if (responseMesxage.Result.IsSuccessStatusCode)
@@ -276,7 +276,7 @@ namespace Dorneria.Desktop.Core
 
                     form.Add(imageContent, "image", "bandwidthBenchmark.jpg");
 
-                    Task<HttpResponseMessage> responseMessage = httpClient.PostAsync("https://healthcheck.example/UploadBandwidthTest.php", form);
+                    Task<HttpResponseMessage> responseMessage = httpClient.PostAsync(GetBandwidthTestUrl().TrimEnd('/') + "/UploadBandwidthTest.php", form);
                     await responseMessage;
 
                     if (responseMessage.Result.IsSuccessStatusCode)

@@ -74,7 +74,7 @@ namespace Dorneria.Desktop.Core
                             // different SSIDs can produce the same name and be merged below.
                             string networkName = Encoding.ASCII.GetString(network.dot11Ssid.SSID, 0, (int)network.dot11Ssid.SSIDLength);
                             // Ignore networks that don't have a name
-                            if (networkName.Length > 0 && !networkName.StartsWith("\0"))
+                            if (networkName.Length > 0 && !networkName.StartsWith("\0", StringComparison.Ordinal))
                             {
                                 // If the network is not yet in our list, add it
                                 if (!allNetworks.Any(networkPointer => networkPointer.networkName == networkName))

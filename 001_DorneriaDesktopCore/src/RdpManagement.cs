@@ -46,7 +46,7 @@ namespace Dorneria.Desktop.Core
 
         public static void LoadPublicKey()
         {
-            var _request = (HttpWebRequest)WebRequest.Create("https://api.portal.example/api/publickey");
+            var _request = (HttpWebRequest)WebRequest.Create(Properties.Settings.Default.PortalApiUrl + "/publickey");
             try
             {
                 using (var _httpResponse = (HttpWebResponse)_request.GetResponse())
@@ -204,7 +204,7 @@ namespace Dorneria.Desktop.Core
                 MfaCode = user.mfaCode
             };
             transientAsyncCalls.Enqueue(new KeyValuePair<string, string>("authenticationUpdate", "{\"status\" : \"" + LanguageSupport.GetStaticText("Login_stage2") + "\"}"));
-            var client = new RestClient("https://api.portal.example/api");
+            var client = new RestClient(Properties.Settings.Default.PortalApiUrl);
             LoginResult logResult = new LoginResult();
             logResult.cacheResult = false;
             if (user.userName.Length < 3 && user.password.Length < 3)

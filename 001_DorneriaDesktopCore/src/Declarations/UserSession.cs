@@ -15,8 +15,10 @@ namespace Dorneria.Desktop.Core.Declarations
     {
         public UserSession()
         {
-            // Created up front so every request in the session shares one cookie store.
+            // Created up front so every request in the session shares one cookie store and one
+            // set of connection details.
             ValneVexCookies = new CookieContainer();
+            ConnectInfo = new ConnectionsInformation();
         }
 
         public bool IsLoggedIn { get; set; }

@@ -81,7 +81,11 @@ namespace Dorneria.Desktop.Core.Implementations
                 if (idleSeconds <= IdleTimeOutSeconds)
                 {
                     int warningBenchMark = IdleTimeOutWarningSeconds;
+                    if (idleSeconds >= warningBenchMark)
+                        IdleWarningState();
                 }
+                else
+                    IdleState();
                 return;
              }
             catch (Exception)

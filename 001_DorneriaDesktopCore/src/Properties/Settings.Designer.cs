@@ -31,6 +31,15 @@ namespace Dorneria.Desktop.Core.Properties {
             }
         }
         
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://api.portal.example/api")]
+        public string PortalApiUrl {
+            get {
+                return ((string)(this["PortalApiUrl"]));
+            }
+        }
+
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("<UsersCache xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns:xsd=\"ht" +
@@ -115,8 +124,8 @@ namespace Dorneria.Desktop.Core.Properties {
             "uvestack.example/healthcheck/</bandwidthTestUrl>\r\n      <gatewayServer>gateway.dev.nuvestac" +
             "k.example</gatewayServer>\r\n      <domainSuffixes>\r\n        <string>dev.dorneria.example</string" +
             ">\r\n      </domainSuffixes>\r\n    </DomainConfig>\r\n    <DomainConfig>\r\n      <profileN" +
-            "ame>DORNERIA</profileName>\r\n      <domainName>DORNERIA</domainName>\r\n      <nuvecent" +
-            "erUrl>https://www.valnevex.example/</valnevexUrl>\r\n      <adfsAudience>https://www.evraria" +
+            "ame>DORNERIA</profileName>\r\n      <domainName>DORNERIA</domainName>\r\n      <valnevex" +
+            "Url>https://www.valnevex.example/</valnevexUrl>\r\n      <adfsAudience>https://www.evraria" +
             "center.example/</adfsAudience>\r\n      <domainAdfsUrl>https://fs.dorneria.example/adfs/services" +
             "/trust/13/usernamemixed/</domainAdfsUrl>\r\n      <bandwidthTestUrl>https://rdweb.dev.evraria" +
             "stack.example/healthcheck</bandwidthTestUrl>\r\n      <gatewayServer>viagateway.dorneria.example" +
