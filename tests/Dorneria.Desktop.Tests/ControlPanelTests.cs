@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using Dorneria.Desktop.Core;
 using Xunit;
@@ -24,7 +25,8 @@ namespace Dorneria.Desktop.Tests
             {
                 Thread.Sleep(100);
             }
-            Assert.Equal(new[] { "/C MMSYS.CPL", "/C DisplaySwitch.exe" }, File.ReadAllLines(shellLog));
+            // The shell is not waited on, so the two commands may arrive in either order.
+            Assert.Equal(new[] { "/C DisplaySwitch.exe", "/C MMSYS.CPL" }, File.ReadAllLines(shellLog).OrderBy(command => command));
         }
     }
 }

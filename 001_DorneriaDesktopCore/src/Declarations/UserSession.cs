@@ -15,8 +15,7 @@ namespace Dorneria.Desktop.Core.Declarations
     {
         public UserSession()
         {
-            // Created up front so every request in the session shares one cookie store and one
-            // set of connection details.
+            // Created up front so every request in the session shares one cookie store.
             ValneVexCookies = new CookieContainer();
             ConnectInfo = new ConnectionsInformation();
         }
