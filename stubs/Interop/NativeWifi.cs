@@ -63,11 +63,27 @@ namespace NativeWifi
         {
             private class SeenNetwork
             {
+                public string Ssid;
                 public Wlan.WlanAvailableNetwork Network;
                 public string Key;
             }
 
             private List<SeenNetwork> seen = new List<SeenNetwork>();
+
+            /// <summary>
+            /// The networks of the last scan; the first use scans.
+            /// </summary>
+            private List<SeenNetwork> Seen
+            {
+                get
+                {
+                    if (seen.Count == 0)
+                    {
+                        Scan();
+                    }
+                    return seen;
+                }
+            }
 
             /// <summary>
             /// Reads the data file again, as a scan would see the air again.
@@ -81,6 +97,7 @@ namespace NativeWifi
                     .Select(line => line.Split('|'))
                     .Select(fields => new SeenNetwork
                     {
+                        Ssid = fields[0],
                         Network = new Wlan.WlanAvailableNetwork
                         {
                             dot11Ssid = new Wlan.Dot11Ssid { SSID = Encoding.ASCII.GetBytes(fields[0]), SSIDLength = (uint)Encoding.ASCII.GetByteCount(fields[0]) },
@@ -96,19 +113,14 @@ namespace NativeWifi
 
             public Wlan.WlanAvailableNetwork[] GetAvailableNetworkList(int flags)
             {
-                if (seen.Count == 0)
-                {
-                    Scan();
-                }
-                return seen.Select(entry =>
+                return Seen.Select(entry =>
                 {
                     Wlan.WlanAvailableNetwork network = entry.Network;
-                    string ssid = Encoding.ASCII.GetString(network.dot11Ssid.SSID);
-                    if (profiles.Values.Any(profileXml => ReadProfile(profileXml, "name") == ssid))
+                    if (profiles.Values.Any(profileXml => ReadProfile(profileXml, "name") == entry.Ssid))
                     {
                         network.flags |= Wlan.WlanAvailableNetworkFlags.HasProfile;
                     }
-                    if (ssid == connectedSsid)
+                    if (entry.Ssid == connectedSsid)
                     {
                         network.flags |= Wlan.WlanAvailableNetworkFlags.Connected;
                     }
@@ -144,11 +156,7 @@ namespace NativeWifi
                 }
                 string ssid = ReadProfile(profileXml, "name");
                 string keyMaterial = ReadProfile(profileXml, "keyMaterial");
-                if (seen.Count == 0)
-                {
-                    Scan();
-                }
-                bool opens = seen.Any(entry => Encoding.ASCII.GetString(entry.Network.dot11Ssid.SSID) == ssid
+                bool opens = Seen.Any(entry => entry.Ssid == ssid
                                   && (!entry.Network.securityEnabled || entry.Key == keyMaterial));
                 connectedSsid = opens ? ssid : null;
             }
