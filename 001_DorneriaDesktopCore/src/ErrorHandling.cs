@@ -186,7 +186,7 @@ namespace Dorneria.Desktop.Core
             String protectedJSON = rawJSON;
 
             // in processing JSON files we must remove the password restrictions
-            Regex regexRemovePassword = new Regex("(?<=\"password\":\")[a-zA-Z0-9,\\.:;!?-~\\$\\^\\{\\}\\[\\]\\(\\)\\|\\*\\+\\?\\\\]+(?= ?\",|\"})");
+            Regex regexRemovePassword = new Regex("(?<=\"password\":\")[a-zA-Z0-9,\\.:;!?-~\\-\\$\\^\\{\\}\\[\\]\\(\\)\\|\\*\\+\\?\\\\]+(?= ?\",|\"})");
 
             // Only the first password match is handled, and Replace then removes every occurrence
             // of that text anywhere in the string.

@@ -17,7 +17,7 @@ namespace Dorneria.Desktop.Tests
             string logFile = Path.Combine(Path.GetDirectoryName(typeof(ErrorHandling).Assembly.Location), "logs", "LogFile.txt");
 
             ErrorHandling.LogInformation(ErrorHandling.Severity.Warning, "EventLogTests.Routine", null,
-                new[] { "{\"password\":\"Secret1\",\"user\":\"alice\"}" }, "a note", true);
+                new[] { "{\"password\":\"Secret-1\",\"user\":\"alice\"}" }, "a note", true);
             int entry = Regex.Matches(File.ReadAllText(logFile), "<LogElement>").Count;
 
             JArray answer = JArray.Parse(EndpointEngineGate.RequestParser("getEventLog", entry.ToString(), queue));
