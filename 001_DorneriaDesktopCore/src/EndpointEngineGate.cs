@@ -156,12 +156,11 @@ namespace Dorneria.Desktop.Core
                 // the front end always receives a parseable answer.
                 Trace.WriteLine(rawException);
 
-                // 1. Exception message must not contain new lines or double quotes so we format the output
-                String rawExceptionMessage = rawException.Message.Replace("\r\n", " ").Replace("\"", "'");
+                // 1. Exception message must not contain new lines or double quotes, and its backslashes are doubled, so we format the output
+                String rawExceptionMessage = rawException.Message.Replace("\\", "\\\\").Replace("\r\n", " ").Replace("\n", " ").Replace("\"", "'");
 
-                // Built by hand, so only the quote and CRLF replacement above keep the message
-                // from breaking the JSON; the localised user message is inserted without that
-                // replacement.
+                // Built by hand, so only the replacements above keep the message from breaking
+                // the JSON; the localised user message is inserted without them.
                 jSONResponse = "{ " +
                                     "\"result\" : \"failed\" ," +
                                     "\"exceptionOccurred\" : true , " +
@@ -191,6 +190,7 @@ namespace Dorneria.Desktop.Core
             CmdProcess.Arguments = "/C " + command;
             processInstance.StartInfo = CmdProcess;
             processInstance.Start();
+            processInstance.Dispose();
         }
 
         public static String emptyJSONAnswer()

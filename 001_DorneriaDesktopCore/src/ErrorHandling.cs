@@ -48,12 +48,12 @@ namespace Dorneria.Desktop.Core
                                           String notes = null,
                                           bool checkJSON = false)
         {
-            // Identifier and notes are concatenated without XML escaping, so they must not contain
-            // markup characters for GetLogItem to parse the log later.
+            // The identifier is concatenated without XML escaping, so it must not contain markup
+            // characters for GetLogItem to parse the log later; notes are escaped.
             String exceptionInformation =
             "<Exception>" +
                 "<RoutineId>" + identifier + "</RoutineId>" +
-                "<Notes>" + notes + "</Notes>";
+                "<Notes>" + System.Security.SecurityElement.Escape(notes) + "</Notes>";
 
             if (rawThrownException != null)
             {
@@ -110,9 +110,8 @@ namespace Dorneria.Desktop.Core
                     ApplySeverityGeneralProtocol(severity, exceptionInformation);
                     break;
                 case Likelihood.Frequent:
-                    // From the 20th repeat it blocks 10 s per occurrence, so 200 s at 20 and 490 s
-                    // at 49; callers such as the request parser stall that long.
-                    System.Threading.Thread.Sleep(errorOccurrences * 10000);
+                    // From the 20th repeat it blocks a flat 10 s per call.
+                    System.Threading.Thread.Sleep(10000);
                     ApplySeverityGeneralProtocol(severity, exceptionInformation);
                     break;
                 case Likelihood.Persistent:
@@ -133,7 +132,7 @@ namespace Dorneria.Desktop.Core
             if (ex.InnerException != null)
                 result = recursiveExceptionExplorer(ex.InnerException);
 
-            return "<ExceptionMessage>" + XmlConvert.EncodeName(ex.Message) + XmlConvert.EncodeName(result) + "</ExceptionMessage>";
+            return "<ExceptionMessage>" + XmlConvert.EncodeName(ex.Message) + result + "</ExceptionMessage>";
         }
 
         private static void ApplySeverityGeneralProtocol(Severity severity, String exceptionInformation)
@@ -188,12 +187,11 @@ namespace Dorneria.Desktop.Core
             // in processing JSON files we must remove the password restrictions
             Regex regexRemovePassword = new Regex("(?<=\"password\":\")[a-zA-Z0-9,\\.:;!?-~\\-\\$\\^\\{\\}\\[\\]\\(\\)\\|\\*\\+\\?\\\\]+(?= ?\",|\"})");
 
-            // Only the first password match is handled, and Replace then removes every occurrence
-            // of that text anywhere in the string.
+            // Every password value is blanked where it stands; the same text elsewhere is kept.
             Match foundMatch = regexRemovePassword.Match(rawJSON);
             if (foundMatch.Success)
             {
-                protectedJSON = rawJSON.Replace(foundMatch.Value, "");
+                protectedJSON = regexRemovePassword.Replace(rawJSON, "");
             }
 
             return protectedJSON;

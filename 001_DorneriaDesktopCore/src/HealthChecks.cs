@@ -130,7 +130,14 @@ namespace Dorneria.Desktop.Core
             {
                 for (int i = 0; i < 4; i++)
                 {
-                    totalRoundtripTime += tester.Send("healthcheck.example").RoundtripTime;
+                    PingReply reply = tester.Send("healthcheck.example");
+                    if (reply.Status != IPStatus.Success)
+                    {
+                        result.result = "failed test";
+                        result.notes = "-";
+                        return result;
+                    }
+                    totalRoundtripTime += reply.RoundtripTime;
                 }
                 // Average of four pings using integer division; below 125 ms passes, 125 to 899 ms
                 // warns, 900 ms or more fails.
@@ -161,6 +168,10 @@ namespace Dorneria.Desktop.Core
                 result.result = "failed test";
                 result.notes = "-";
             }
+            finally
+            {
+                tester.Dispose();
+            }
 
             return result;
         }
@@ -188,6 +199,10 @@ namespace Dorneria.Desktop.Core
             {
                 String[] parameter = { "nameOrAddress = " + ip2BeTested };
                 ErrorHandling.LogInformation(ErrorHandling.Severity.Warning, "HealthChecks.PingHost", unableToConnect, parameter);
+            }
+            finally
+            {
+                pingSender.Dispose();
             }
 
             return order;
@@ -239,9 +254,9 @@ namespace Dorneria.Desktop.Core
                     }
                     catch (HttpRequestException requestError)
                     {
-                        // Here result and notes stay unset, so an HTTP failure returns an empty
-                        // test object and not "failed test".
                         ErrorHandling.LogInformation(ErrorHandling.Severity.Warning, "HealthChecks.TestDorneriaDownloadBandwidth", requestError);
+                        testResult.result = "failed test";
+                        testResult.notes = "0";
                     }
                 }
             }
@@ -321,9 +336,10 @@ namespace Dorneria.Desktop.Core
         {
             try
             {
-                // A successful TCP connect is taken to mean the port is open; the client is not
-                // closed here.
+                // A successful TCP connect is taken to mean the port is open; the client is then
+                // closed.
                 TcpClient tcpClient = new TcpClient(hostURI, portNumber);
+                tcpClient.Close();
                 return true;
             }
             catch (Exception exception)
@@ -350,9 +366,17 @@ namespace Dorneria.Desktop.Core
 
         private static bool IsValidRdpApi()
         {
-            // Creates the RDP client shell COM object by its CLSID; a missing registration throws
-            // out of the cold-start check.
-            var client = (MsRdpClientShell)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("6A5B0C7C-5CCB-4F10-A043-B8DE007E1952")));
+            // Creates the RDP client shell COM object by its CLSID; a missing registration counts
+            // as an unsupported client.
+            MsRdpClientShell client;
+            try
+            {
+                client = (MsRdpClientShell)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("6A5B0C7C-5CCB-4F10-A043-B8DE007E1952")));
+            }
+            catch (Exception)
+            {
+                return false;
+            }
 
             if (client.MsRdpWorkspace3 == null) {
                 ErrorHandling.LogInformation(ErrorHandling.Severity.Error, "RdpManagement.ConnectRdp", null, null, "Rdp workspace3 not found in device");

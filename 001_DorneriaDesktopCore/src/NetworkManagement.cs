@@ -70,9 +70,8 @@ namespace Dorneria.Desktop.Core
                         foreach (WlanAvailableNetwork network in wlanIface.GetAvailableNetworkList(0))
                         {
                             // SSIDLength bounds the decode, so trailing bytes in the fixed SSID
-                            // buffer are never read. Bytes outside ASCII decode to '?', so two
-                            // different SSIDs can produce the same name and be merged below.
-                            string networkName = Encoding.ASCII.GetString(network.dot11Ssid.SSID, 0, (int)network.dot11Ssid.SSIDLength);
+                            // buffer are never read. The bytes are read as UTF-8.
+                            string networkName = Encoding.UTF8.GetString(network.dot11Ssid.SSID, 0, (int)network.dot11Ssid.SSIDLength);
                             // Ignore networks that don't have a name
                             if (networkName.Length > 0 && !networkName.StartsWith("\0", StringComparison.Ordinal))
                             {
@@ -165,7 +164,7 @@ namespace Dorneria.Desktop.Core
                     XmlElement hexElement = connectionProfile.CreateElement("hex");
                     // "X" gives no leading zero, so a byte below 0x10 becomes one digit. "Example
                     // Network" is all two-digit bytes and encodes as shown above.
-                    foreach (byte b in Encoding.ASCII.GetBytes(networkName))
+                    foreach (byte b in Encoding.UTF8.GetBytes(networkName))
                     {
                         hexElement.InnerText += b.ToString("X");
                     }

@@ -64,6 +64,7 @@ namespace Dorneria.Desktop.Core
             catch (WebException ex)
             {
                 var message = ex.Message;
+                throw new WebException("The public key could not be loaded: " + message, ex);
             }
 
         }
@@ -207,7 +208,7 @@ namespace Dorneria.Desktop.Core
             var client = new RestClient(Properties.Settings.Default.PortalApiUrl);
             LoginResult logResult = new LoginResult();
             logResult.cacheResult = false;
-            if (user.userName.Length < 3 && user.password.Length < 3)
+            if (user.userName.Length < 3 || user.password.Length < 3)
             {
                 logResult.success = false;
                 logResult.authenticationMessage = LanguageSupport.GetStaticText("Authentication_failed");
@@ -364,7 +365,7 @@ namespace Dorneria.Desktop.Core
                     .Where(n => n.accessLevel == "Public" &&  string.Compare(_DefaultDomainName, n.domainName, true) == 0)
                     .FirstOrDefault();
             }
-            targetDomain = _Networks.Domains
+            targetDomain = targetDomain ?? _Networks.Domains
                 .Where(n => n.accessLevel == "Public" && string.Compare(_DefaultDomainName, n.domainName, true) == 0)
                 .FirstOrDefault();
 

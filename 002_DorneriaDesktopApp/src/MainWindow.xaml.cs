@@ -135,7 +135,8 @@ namespace Dorneria.Desktop.App
                         arguments = new string[2];
                         var trasientCall = new KeyValuePair<string, string>();
 
-                        NativeAssets.transientAsyncCalls.TryDequeue(out trasientCall);
+                        if (!NativeAssets.transientAsyncCalls.TryDequeue(out trasientCall))
+                            continue;
 
                         arguments[0] = trasientCall.Key;
                         arguments[1] = trasientCall.Value;
@@ -370,6 +371,7 @@ namespace Dorneria.Desktop.App
                     {
                         persistentAsyncCalls["getAvailableWirelessNetworks"] = result;
                     }
+                    disqualified = result.Contains("\"result\" : \"failed\"");
                 }
                 else
                 {

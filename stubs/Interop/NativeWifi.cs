@@ -100,7 +100,7 @@ namespace NativeWifi
                         Ssid = fields[0],
                         Network = new Wlan.WlanAvailableNetwork
                         {
-                            dot11Ssid = new Wlan.Dot11Ssid { SSID = Encoding.ASCII.GetBytes(fields[0]), SSIDLength = (uint)Encoding.ASCII.GetByteCount(fields[0]) },
+                            dot11Ssid = new Wlan.Dot11Ssid { SSID = Encoding.UTF8.GetBytes(fields[0]), SSIDLength = (uint)Encoding.UTF8.GetByteCount(fields[0]) },
                             securityEnabled = fields[1] == "on",
                             wlanSignalQuality = uint.Parse(fields[2]),
                             dot11DefaultAuthAlgorithm = (Wlan.Dot11AuthAlgorithm)Enum.Parse(typeof(Wlan.Dot11AuthAlgorithm), fields[3]),
@@ -116,7 +116,7 @@ namespace NativeWifi
                 return Seen.Select(entry =>
                 {
                     Wlan.WlanAvailableNetwork network = entry.Network;
-                    if (profiles.Values.Any(profileXml => ReadProfile(profileXml, "name") == entry.Ssid))
+                    if (profiles.Values.Any(profileXml => ReadProfile(profileXml, "hex") == SsidHex(entry.Ssid)))
                     {
                         network.flags |= Wlan.WlanAvailableNetworkFlags.HasProfile;
                     }
@@ -154,11 +154,20 @@ namespace NativeWifi
                 {
                     throw new ArgumentException("No such profile: " + profileName);
                 }
-                string ssid = ReadProfile(profileXml, "name");
+                string hex = ReadProfile(profileXml, "hex");
                 string keyMaterial = ReadProfile(profileXml, "keyMaterial");
-                bool opens = Seen.Any(entry => entry.Ssid == ssid
+                SeenNetwork opened = Seen.FirstOrDefault(entry => SsidHex(entry.Ssid) == hex
                                   && (!entry.Network.securityEnabled || entry.Key == keyMaterial));
-                connectedSsid = opens ? ssid : null;
+                connectedSsid = opened?.Ssid;
+            }
+
+            /// <summary>
+            /// The SSID's UTF-8 bytes as two upper-case hex digits each, the form a profile's hex
+            /// element must hold; like the WLAN service, profiles are matched by it, not by name.
+            /// </summary>
+            private static string SsidHex(string ssid)
+            {
+                return string.Concat(Encoding.UTF8.GetBytes(ssid).Select(b => b.ToString("X2")));
             }
 
             /// <summary>

@@ -30,6 +30,9 @@ namespace Dorneria.Desktop.Tests
                 Assert.Equal("0", (string)download["notes"]);
                 Assert.Equal("failed test", (string)upload["result"]);
                 Assert.Equal("0", (string)upload["notes"]);
+
+                RdpManagement.Session.DomainInfo.bandwidthTestUrl = "http://127.0.0.1:1/";
+                Assert.Equal("failed test", (string)Request("testDorneriaDownloadBandwidth")["result"]);
             }
             finally
             {
@@ -41,6 +44,12 @@ namespace Dorneria.Desktop.Tests
         public void ServiceConnectionPingsTheGateway()
         {
             Assert.Equal("passed test", (string)Request("testDorneriaConnection")["result"]);
+        }
+
+        [Fact]
+        public void ColdStartReportsAMissingRdpClientAsUnsupported()
+        {
+            Assert.Equal("RDP client unsupported version in device", (string)Request("coldStartTests")["result"]);
         }
     }
 }

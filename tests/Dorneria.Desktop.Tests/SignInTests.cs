@@ -40,6 +40,14 @@ namespace Dorneria.Desktop.Tests
         }
 
         [Fact]
+        public void SignInWithADomainSuffixSelectsThatDomain()
+        {
+            Assert.True((bool)Request("doLogin", "{\"userName\":\"dave@partners.local\",\"password\":\"Dave-Pass4\",\"mfaCode\":\"123456\"}")["success"]);
+            Assert.Equal("PARTNERS", (string)Request("getApplicationStatus", "")["DomainInfo"]["domainName"]);
+            Request("signout", "");
+        }
+
+        [Fact]
         public void FailedSignInsTellWhy()
         {
             JObject wrongPassword = Request("doLogin", "{\"userName\":\"bob\",\"password\":\"Wrong-Pass\",\"mfaCode\":\"654321\"}");

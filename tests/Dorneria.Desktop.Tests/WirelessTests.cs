@@ -24,7 +24,7 @@ namespace Dorneria.Desktop.Tests
         {
             JArray networks = ListNetworks();
 
-            Assert.Equal(new[] { "HomeNet", "CafeOpen", "OldOffice" }, networks.Select(network => (string)network["networkName"]));
+            Assert.Equal(new[] { "HomeNet", "CafeOpen", "OldOffice", "Café Norte" }, networks.Select(network => (string)network["networkName"]));
             Assert.Equal(80, (int)networks[0]["signalStrength"]);
             Assert.False((bool)networks[1]["isSecurityEnabled"]);
         }
@@ -39,6 +39,9 @@ namespace Dorneria.Desktop.Tests
 
             EndpointEngineGate.RequestParser("connect2WirelessNetwork", "{\"networkName\":\"OldOffice\",\"Password\":\"wrong\"}", queue);
             Assert.False(IsConnected("OldOffice"));
+
+            EndpointEngineGate.RequestParser("connect2WirelessNetwork", "{\"networkName\":\"Café Norte\",\"Password\":\"\"}", queue);
+            Assert.True(IsConnected("Café Norte"));
         }
     }
 }

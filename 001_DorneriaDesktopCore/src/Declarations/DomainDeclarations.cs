@@ -103,8 +103,7 @@ namespace Dorneria.Desktop.Core.Declarations
             {
                 userAssignedResources = new Dictionary<string, UserHardwareStacks>();
                 // The response is a JSON array of rawResourcesInfo. On failure it contains
-                // "exceptionOccurred"; that case is only logged, and the deserialization below
-                // still runs on that text.
+                // "exceptionOccurred"; that case is logged and leaves no resources.
                 string getGatewayInfo = ValneVexGate.RequestParser("getRemoteResources", loginData.fullQualifiedUsername);
 
                 if (getGatewayInfo.Contains("exceptionOccurred"))
@@ -112,6 +111,7 @@ namespace Dorneria.Desktop.Core.Declarations
                     string[] requestDetails = { "functionName = getRemoteResources", "requestParameters = ", loginData.fullQualifiedUsername };
                     ErrorHandling.LogInformation(ErrorHandling.Severity.Error,
                         "EndpointEngineGate.RequestParser", null, requestDetails, "An error occurred connecting to ValneVex.", true);
+                    return;
                 }
 
                 var userResourcesResult = new List<rawResourcesInfo>();

@@ -2,6 +2,7 @@ using System;
 using System.Threading.Tasks;
 using System.Management;
 using System.Net.NetworkInformation;
+using System.Net;
 using System.Net.Http;
 using System.Text;
 using System.Xml;
@@ -45,7 +46,8 @@ namespace Dorneria.Desktop.Core.Implementations
         {
             Console.WriteLine("Starting attemp #" + count);
 
-            client = new HttpClient();
+            client.Dispose();
+            client = new HttpClient(new HttpClientHandler() { AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate });
             ConnectionsInformation userDynamicResource = new ConnectionsInformation();
             userDynamicResource.userAssignedResources = new Dictionary<string, UserHardwareStacks>();
             string url = "https://" + baseUrl + "/RDWeb/Pages/en-US/login.aspx";
@@ -93,18 +95,18 @@ namespace Dorneria.Desktop.Core.Implementations
                 client.DefaultRequestHeaders.Add("User-Agent", "Mozilla/5.0 (Windows NT 6.3; Trident/7.0; rv:11.0) like Gecko");
                 client.DefaultRequestHeaders.Add("Accept", "text/html,application/xhtml+xml,application/xml;q=0.9,*/*;q=0.8");
                 client.DefaultRequestHeaders.Add("Host", baseUrl);
-                client.DefaultRequestHeaders.Add("Accept-Encoding", "gzip, deflate, br");
+                client.DefaultRequestHeaders.Add("Accept-Encoding", "gzip, deflate");
                 client.DefaultRequestHeaders.Add("Accept-Language", "en-US,en;q=0.8,es;q=0.6");
                 client.DefaultRequestHeaders.Add("Cache-Control", "no-cache");
                 client.DefaultRequestHeaders.Add("Connection", "keep-alive");
-                client.DefaultRequestHeaders.Add("Cookie", "Set-Cookie: TSWAFeatureCheckCookie=true; path=/RDWeb/");
+                client.DefaultRequestHeaders.Add("Cookie", "TSWAFeatureCheckCookie=true");
                 client.DefaultRequestHeaders.Add("Referer", "https://" + baseUrl + "/RDWeb/Pages/en-US/login.aspx?ReturnUrl=/RDWeb/Pages/en-US/default.aspx");
                 client.DefaultRequestHeaders.Add("Origin", "https://" + baseUrl);
                 client.DefaultRequestHeaders.Add("Pragma", "no-cache");
-                // The post and the feed request start close together; the feed relies on the login
-                // having set the session cookie during the sleep in between.
+                // The feed is requested once the login post has finished and set the session
+                // cookie.
                 var login = Task.Run(() => client.PostAsync(url, content).Result.Content.ReadAsStringAsync());
-                Thread.Sleep(1000);
+                login.Wait();
 
                 var resources = Task.Run(() => client.GetStringAsync(rdpPage));
                 Task.WhenAll(new[] { login, resources });
@@ -125,7 +127,7 @@ namespace Dorneria.Desktop.Core.Implementations
                     // The expected shape is ResourceCollection, then a first child, then its first
                     // child's children, one node per resource.
                     XmlNode node1 = xNodeOriginColection.Item(0).FirstChild;
-                    XmlNodeList rdpOrigins = node1.FirstChild.ChildNodes;
+                    XmlNodeList rdpOrigins = node1?.FirstChild?.ChildNodes;
 
                     if (node1 != null && rdpOrigins != null && rdpOrigins.Count > 0)
                     {
