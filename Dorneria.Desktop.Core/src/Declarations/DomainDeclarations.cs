@@ -188,6 +188,6 @@ namespace Dorneria.Desktop.Core.Declarations
     public class RDPCacheParser
     {
         public string user { get; set; }
-        public List<RDPResourceCachecheParser> remoteResources { get; set; }
+        public List<RDPResourceCacheParser> remoteResources { get; set; }
     }
 }

@@ -4,7 +4,7 @@ namespace Dorneria.Desktop.Core.Declarations
     /// Pairs a string key with its stacks so one entry of a key/value list can be deserialized as
     /// an object.
     /// </summary>
-    public class RDPResourceCachecheParser
+    public class RDPResourceCacheParser
     {
         public string Key { get; set; }
         public UserHardwareStacks Value { get; set; }
