@@ -180,10 +180,6 @@ namespace Dorneria.Desktop.App
             return sAssembled;
         }
 
-
-        #region Phase progress 2 methods
-
-
         static string BaseStaticTexts()
         {
             ResourceManager rm;
@@ -245,8 +241,6 @@ namespace Dorneria.Desktop.App
             sAssembled = "{ " + sAssembled + "}";
             return sAssembled;
         }
-
-        #endregion
 
         /// <summary>
         /// Only "English" and "Spanish" are matched; any other value, including null, falls back to
