@@ -27,10 +27,10 @@ namespace Dorneria.Desktop.App
         {
             // A non-Exception object thrown from unmanaged code would make this cast throw inside
             // the handler.
-            var th = (Exception)e.ExceptionObject;
-            if (th != null)
+            var exception = (Exception)e.ExceptionObject;
+            if (exception != null)
             {
-                ErrorHandling.LogInformation(ErrorHandling.Severity.Critical, "AppDomain.UnhandledException", th);
+                ErrorHandling.LogInformation(ErrorHandling.Severity.Critical, "AppDomain.UnhandledException", exception);
             }
         }
 
@@ -54,12 +54,12 @@ namespace Dorneria.Desktop.App
         /// Virtual so a derived application class can report a different deployment label in the
         /// version string.
         /// </summary>
-        public virtual string DelploymentLabel => "(Native)";
+        public virtual string DeploymentLabel => "(Native)";
 
         internal static ApplicationSettings GetAppSettings()
         {
             var version = string.Empty;
-            var deployment = ((DorneriaApp)Current).DelploymentLabel;
+            var deployment = ((DorneriaApp)Current).DeploymentLabel;
             if (ApplicationDeployment.IsNetworkDeployed)
             {
                 version = ApplicationDeployment.CurrentDeployment.CurrentVersion.ToString();

@@ -34,9 +34,9 @@ namespace Dorneria.Desktop.App
         {
             get
             {
-                var test = PresentationSource.FromVisual(this).CompositionTarget.TransformToDevice;
-                var dpiWidthFactor = test.M11;
-                var dpiHeightFactor = test.M22;
+                var transformToDevice = PresentationSource.FromVisual(this).CompositionTarget.TransformToDevice;
+                var dpiWidthFactor = transformToDevice.M11;
+                var dpiHeightFactor = transformToDevice.M22;
                 return (dpiWidthFactor > 1.0 || dpiHeightFactor > 1.0);
             }
         }
@@ -58,8 +58,8 @@ namespace Dorneria.Desktop.App
         {
             // The warning fires this many seconds before the hard timeout. For example, a timeout
             // of 900 s and a warning at 600 s leave 300 s, shown as "5 minutes".
-            var sMinutesRemaining = ActivityWatcher.IdleTimeOutSeconds - ActivityWatcher.IdleTimeOutWarningSeconds;
-            var mins = Math.Round(TimeSpan.FromSeconds(sMinutesRemaining).TotalMinutes, 0);
+            var secondsRemaining = ActivityWatcher.IdleTimeOutSeconds - ActivityWatcher.IdleTimeOutWarningSeconds;
+            var mins = Math.Round(TimeSpan.FromSeconds(secondsRemaining).TotalMinutes, 0);
             // Activity events arrive off the UI thread and the browser control may only be
             // scripted from the UI thread.
             this.Dispatcher.Invoke(() =>
@@ -133,13 +133,13 @@ namespace Dorneria.Desktop.App
                     while (NativeAssets.transientAsyncCalls.Count > 0)
                     {
                         arguments = new string[2];
-                        var trasientCall = new KeyValuePair<string, string>();
+                        var transientCall = new KeyValuePair<string, string>();
 
-                        if (!NativeAssets.transientAsyncCalls.TryDequeue(out trasientCall))
+                        if (!NativeAssets.transientAsyncCalls.TryDequeue(out transientCall))
                             continue;
 
-                        arguments[0] = trasientCall.Key;
-                        arguments[1] = trasientCall.Value;
+                        arguments[0] = transientCall.Key;
+                        arguments[1] = transientCall.Value;
                         worker.ReportProgress(99, arguments);
                         Thread.Sleep(100);
                     }

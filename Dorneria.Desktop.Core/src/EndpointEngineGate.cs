@@ -140,9 +140,9 @@ namespace Dorneria.Desktop.Core
                     case "getEventLog":
                         // Convert.ToInt32 turns a null payload into 0 and throws on non-numeric
                         // text, which ends up in the catch below.
-                        List<List<String>> myTest =
+                        List<List<String>> logItems =
                             ErrorHandling.GetLogItem(Convert.ToInt32(requestParameters));
-                        jSONResponse = new JavaScriptSerializer().Serialize(myTest);
+                        jSONResponse = new JavaScriptSerializer().Serialize(logItems);
                         break;
                     case "getApplicationStatus":
                         UserSession applicationStatus = RdpManagement.GetCurrentLoggedUserInformation();
@@ -184,11 +184,11 @@ namespace Dorneria.Desktop.Core
         private static void runCmdCommand(String command)
         {
             var processInstance = new System.Diagnostics.Process();
-            System.Diagnostics.ProcessStartInfo CmdProcess = new System.Diagnostics.ProcessStartInfo();
-            CmdProcess.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
-            CmdProcess.FileName = "cmd.exe";
-            CmdProcess.Arguments = "/C " + command;
-            processInstance.StartInfo = CmdProcess;
+            System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo();
+            startInfo.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
+            startInfo.FileName = "cmd.exe";
+            startInfo.Arguments = "/C " + command;
+            processInstance.StartInfo = startInfo;
             processInstance.Start();
             processInstance.Dispose();
         }

@@ -178,7 +178,7 @@ namespace Dorneria.Desktop.Core
 
         public static bool PingHost(String nameOrAddress)
         {
-            bool order = false;
+            bool isReachable = false;
 
             String ip2BeTested = "healthcheck.example";
             // Any host name containing "dorneria" is pinged as the fixed health-check host
@@ -193,7 +193,7 @@ namespace Dorneria.Desktop.Core
             try
             {
                 PingReply response = pingSender.Send(ip2BeTested);
-                order = response.Status == IPStatus.Success;
+                isReachable = response.Status == IPStatus.Success;
             }
             catch(PingException unableToConnect)
             {
@@ -205,7 +205,7 @@ namespace Dorneria.Desktop.Core
                 pingSender.Dispose();
             }
 
-            return order;
+            return isReachable;
         }
 
         public static async Task<ConnectivityTest> TestDorneriaDownloadBandwidth()
@@ -219,12 +219,12 @@ namespace Dorneria.Desktop.Core
                 {
                     try
                     {
-                        Task<HttpResponseMessage> responseMesxage = httpClient.GetAsync(GetBandwidthTestUrl().TrimEnd('/') + "/testdown.php?ReturnUrl=%2F", HttpCompletionOption.ResponseContentRead);
-                        await responseMesxage;
+                        Task<HttpResponseMessage> responseMessage = httpClient.GetAsync(GetBandwidthTestUrl().TrimEnd('/') + "/testdown.php?ReturnUrl=%2F", HttpCompletionOption.ResponseContentRead);
+                        await responseMessage;
 
-                        if (responseMesxage.Result.IsSuccessStatusCode)
+                        if (responseMessage.Result.IsSuccessStatusCode)
                         {
-                            byte[] responseContent = responseMesxage.Result.Content.ReadAsByteArrayAsync().Result;
+                            byte[] responseContent = responseMessage.Result.Content.ReadAsByteArrayAsync().Result;
                             DateTime requestEnd = DateTime.Now;
                             TimeSpan totalRequestTime = requestEnd.Subtract(requestStart);
                             // Hours are ignored, and downloadTime is 0 when the request took under
@@ -299,10 +299,10 @@ namespace Dorneria.Desktop.Core
                         byte[] responseContent = responseMessage.Result.Content.ReadAsByteArrayAsync().Result;
                         DateTime requestEnd = DateTime.Now;
                         TimeSpan totalRequestTime = requestEnd.Subtract(requestStart);
-                        Int32 downloadTime = 1000 * ((totalRequestTime.Minutes * 60) + totalRequestTime.Seconds) + totalRequestTime.Milliseconds;
+                        Int32 uploadTime = 1000 * ((totalRequestTime.Minutes * 60) + totalRequestTime.Seconds) + totalRequestTime.Milliseconds;
                         // The same 8000 payload constant as the download test is used, with a pass
                         // threshold of 0.30.
-                        double uploadSpeed = 8000.0 / (Convert.ToDouble(downloadTime));
+                        double uploadSpeed = 8000.0 / (Convert.ToDouble(uploadTime));
                         uploadSpeed = Math.Round(uploadSpeed, 2);
                         if (uploadSpeed > 0.30)
                         {

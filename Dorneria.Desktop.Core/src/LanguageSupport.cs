@@ -10,8 +10,8 @@ namespace Dorneria.Desktop.Core
         public static String GetStaticText(String targetText)
         {            
             // A new resource manager is built on every lookup; an unknown key returns null.
-            ResourceManager sampleManager = SelectResourceManagerFromUserProfile();
-            return sampleManager.GetString(targetText);
+            ResourceManager resourceManager = SelectResourceManagerFromUserProfile();
+            return resourceManager.GetString(targetText);
         }
 
         private static ResourceManager SelectResourceManagerFromUserProfile()

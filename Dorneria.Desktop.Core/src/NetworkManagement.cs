@@ -275,14 +275,14 @@ namespace Dorneria.Desktop.Core
             switch (networkEncryption)
             {
                 case Dot11CipherAlgorithm.None:
-                    XmlElement encyrptionTypeElement = connectionProfile.CreateElement("encryption");
-                    encyrptionTypeElement.InnerText = "none";
-                    authEncryption.AppendChild(encyrptionTypeElement);
+                    XmlElement encryptionTypeElement = connectionProfile.CreateElement("encryption");
+                    encryptionTypeElement.InnerText = "none";
+                    authEncryption.AppendChild(encryptionTypeElement);
                     break;
                 case Dot11CipherAlgorithm.TKIP:
-                    encyrptionTypeElement = connectionProfile.CreateElement("encryption");
-                    encyrptionTypeElement.InnerText = "TKIP";
-                    authEncryption.AppendChild(encyrptionTypeElement);
+                    encryptionTypeElement = connectionProfile.CreateElement("encryption");
+                    encryptionTypeElement.InnerText = "TKIP";
+                    authEncryption.AppendChild(encryptionTypeElement);
                     //Must add the shared key tag next to the MSM/Security/authEncryption tag, which is external to the authEncryption
                     XmlElement sharedKeyElement = connectionProfile.CreateElement("sharedKey");
                     // sharedKey sits beside authEncryption under security, not inside it, so it
@@ -301,9 +301,9 @@ namespace Dorneria.Desktop.Core
                     sharedKeyElement.AppendChild(keyMaterialElement);
                     break;
                 case Dot11CipherAlgorithm.WEP:
-                    encyrptionTypeElement = connectionProfile.CreateElement("encryption");
-                    encyrptionTypeElement.InnerText = "WEP";
-                    authEncryption.AppendChild(encyrptionTypeElement);
+                    encryptionTypeElement = connectionProfile.CreateElement("encryption");
+                    encryptionTypeElement.InnerText = "WEP";
+                    authEncryption.AppendChild(encryptionTypeElement);
                     sharedKeyElement = connectionProfile.CreateElement("sharedKey");
                     security.AppendChild(sharedKeyElement);
                     keyTypeElement = connectionProfile.CreateElement("keyType");
@@ -317,9 +317,9 @@ namespace Dorneria.Desktop.Core
                     sharedKeyElement.AppendChild(keyMaterialElement);
                     break;
                 case Dot11CipherAlgorithm.CCMP:
-                    encyrptionTypeElement = connectionProfile.CreateElement("encryption");
-                    encyrptionTypeElement.InnerText = "AES";
-                    authEncryption.AppendChild(encyrptionTypeElement);
+                    encryptionTypeElement = connectionProfile.CreateElement("encryption");
+                    encryptionTypeElement.InnerText = "AES";
+                    authEncryption.AppendChild(encryptionTypeElement);
                     sharedKeyElement = connectionProfile.CreateElement("sharedKey");
                     security.AppendChild(sharedKeyElement);
                     keyTypeElement = connectionProfile.CreateElement("keyType");
@@ -351,9 +351,9 @@ namespace Dorneria.Desktop.Core
                 aes.GenerateKey();
                 aes.GenerateIV();
                 byte[] encryptedPassword = EncryptStringToBytes(sharedKey, aes.Key, aes.IV);
-                foreach (byte currRef in encryptedPassword)
+                foreach (byte encryptedByte in encryptedPassword)
                 {
-                    returnString += currRef.ToString();
+                    returnString += encryptedByte.ToString();
                 }
             }
             return returnString;

@@ -73,16 +73,16 @@ namespace Dorneria.Desktop.Core
             LoadPublicKey();
             var rsa = new RSACryptoServiceProvider();
             rsa.FromXmlString(_publicKey);
-            var cnt = 0;
+            var bytesWritten = 0;
             var sb = new StringBuilder();
-            var encryptb = _encoder.GetBytes(data);
-            var bytesPlainText = rsa.Encrypt(encryptb, false).ToArray();
-            var cBytes = bytesPlainText.Count();
-            foreach (var b in bytesPlainText)
+            var plainBytes = _encoder.GetBytes(data);
+            var encryptedBytes = rsa.Encrypt(plainBytes, false).ToArray();
+            var totalBytes = encryptedBytes.Count();
+            foreach (var b in encryptedBytes)
             {
-                cnt++;
+                bytesWritten++;
                 sb.Append(b);
-                if (cnt < cBytes)
+                if (bytesWritten < totalBytes)
                 {
                     sb.Append(',');
                 }
@@ -156,8 +156,8 @@ namespace Dorneria.Desktop.Core
             byte[] unicodePassword = Encoding.Unicode.GetBytes(szClearPass);
             try
             {
-                byte[] encicodePassword = ProtectedData.Protect(unicodePassword, null, DataProtectionScope.CurrentUser);
-                return ConvBytesToString(encicodePassword);
+                byte[] protectedPassword = ProtectedData.Protect(unicodePassword, null, DataProtectionScope.CurrentUser);
+                return ConvBytesToString(protectedPassword);
             }
             catch (CryptographicException ex)
             {

@@ -98,10 +98,10 @@ namespace Dorneria.Desktop.Core
                     {
                         case Declarations.ValneVexCallType.Get:
                             valneVexRequest.Method = HttpMethod.Get;
-                            HttpResponseMessage response1 = await client.SendAsync(valneVexRequest);
+                            HttpResponseMessage getResponse = await client.SendAsync(valneVexRequest);
                             // Response status is not checked, so an error page body is returned as
                             // it is.
-                            jsonResult = response1.Content.ReadAsStringAsync().Result;
+                            jsonResult = getResponse.Content.ReadAsStringAsync().Result;
                             break;
                         case Declarations.ValneVexCallType.Post:
                             valneVexRequest.Method = HttpMethod.Post;
@@ -109,13 +109,13 @@ namespace Dorneria.Desktop.Core
                             // Post sends a new JSON-typed body to the same address. The
                             // form-encoded content set on valneVexRequest just above is never
                             // sent.
-                            HttpResponseMessage response2 = await client.PostAsync(String.Format("{0}/{1}", RdpManagement.Session.DomainInfo.valnevexUrl, requestAddress), new StringContent(callContent, System.Text.Encoding.UTF8, "application/json"));
-                            jsonResult = response2.Content.ReadAsStringAsync().Result;
+                            HttpResponseMessage postResponse = await client.PostAsync(String.Format("{0}/{1}", RdpManagement.Session.DomainInfo.valnevexUrl, requestAddress), new StringContent(callContent, System.Text.Encoding.UTF8, "application/json"));
+                            jsonResult = postResponse.Content.ReadAsStringAsync().Result;
                             break;
                         case Declarations.ValneVexCallType.Delete:
                             valneVexRequest.Method = HttpMethod.Delete;
-                            HttpResponseMessage response3 = await client.SendAsync(valneVexRequest);
-                            jsonResult = response3.Content.ReadAsStringAsync().Result;
+                            HttpResponseMessage deleteResponse = await client.SendAsync(valneVexRequest);
+                            jsonResult = deleteResponse.Content.ReadAsStringAsync().Result;
                             break;
                     }
 

@@ -116,8 +116,8 @@ namespace Dorneria.Desktop.Core.Declarations
 
                 var userResourcesResult = new List<rawResourcesInfo>();
                 // This block does not need to call async
-                JavaScriptSerializer jsR = new JavaScriptSerializer();
-                userResourcesResult = jsR.Deserialize<List<rawResourcesInfo>>(getGatewayInfo);
+                JavaScriptSerializer serializer = new JavaScriptSerializer();
+                userResourcesResult = serializer.Deserialize<List<rawResourcesInfo>>(getGatewayInfo);
 
                 foreach (var resource in userResourcesResult)
                 {

@@ -120,20 +120,20 @@ namespace Dorneria.Desktop.Core.Implementations
                 // The feed is parsed as XML; an HTML error page throws here and leads to another
                 // attempt.
                 xml.LoadXml(rdpHtml);
-                XmlNodeList xNodeOriginColection = xml.GetElementsByTagName("ResourceCollection");
+                XmlNodeList resourceCollections = xml.GetElementsByTagName("ResourceCollection");
 
-                if (xNodeOriginColection.Count > 0)
+                if (resourceCollections.Count > 0)
                 {
                     // The expected shape is ResourceCollection, then a first child, then its first
                     // child's children, one node per resource.
-                    XmlNode node1 = xNodeOriginColection.Item(0).FirstChild;
-                    XmlNodeList rdpOrigins = node1?.FirstChild?.ChildNodes;
+                    XmlNode publisherNode = resourceCollections.Item(0).FirstChild;
+                    XmlNodeList rdpOrigins = publisherNode?.FirstChild?.ChildNodes;
 
-                    if (node1 != null && rdpOrigins != null && rdpOrigins.Count > 0)
+                    if (publisherNode != null && rdpOrigins != null && rdpOrigins.Count > 0)
                     {
-                        foreach (XmlNode node3 in rdpOrigins)
+                        foreach (XmlNode resourceNode in rdpOrigins)
                         {
-                            XmlNode serverInformation = node3.LastChild;
+                            XmlNode serverInformation = resourceNode.LastChild;
 
                             if (serverInformation.ChildNodes.Count > 0)
                             {
@@ -145,7 +145,7 @@ namespace Dorneria.Desktop.Core.Implementations
                                 Task.WhenAll(new[] { getRdpFile });
 
                                 string rdpFile = getRdpFile.Result;
-                                string stackName = node3.Attributes["Title"].Value;
+                                string stackName = resourceNode.Attributes["Title"].Value;
                                 getRdpFile.Dispose();
 
                                 UserHardwareStacks userStack = new UserHardwareStacks();
@@ -153,12 +153,12 @@ namespace Dorneria.Desktop.Core.Implementations
                                 userStack.certificate = "";
                                 userStack.resources = new List<UserRemoteResources>();
 
-                                var vRes = new UserRemoteResources();
-                                vRes.resourceName = stackName;
-                                vRes.RDPFile = rdpFile;
-                                vRes.IsConnected = true;
+                                var remoteResource = new UserRemoteResources();
+                                remoteResource.resourceName = stackName;
+                                remoteResource.RDPFile = rdpFile;
+                                remoteResource.IsConnected = true;
 
-                                userStack.resources.Add(vRes);
+                                userStack.resources.Add(remoteResource);
 
                                 // The key is the resource Title. Two resources with the same title
                                 // make Add throw, which discards this attempt and retries.
