@@ -170,11 +170,11 @@ namespace Dorneria.Desktop.Core
         {
             // Likelihood definition stage as open matter, to make it equally significant to all kind of exceptions
             // this gradual rising scale helps us to treat with exceptions as much fast as possible.
-            if (occurrences < 5)
+            if (occurrences < (int)Likelihood.Random)
                 return Likelihood.Rare;
-            else if (occurrences >= 5 && occurrences < 20)
+            else if (occurrences >= (int)Likelihood.Random && occurrences < (int)Likelihood.Frequent)
                 return Likelihood.Random;
-            else if (occurrences >= 20 && occurrences < 50)
+            else if (occurrences >= (int)Likelihood.Frequent && occurrences < (int)Likelihood.Persistent)
                 return Likelihood.Frequent;
             else
                 return Likelihood.Persistent;
