@@ -30,7 +30,7 @@ namespace Dorneria.Desktop.Core
             
             try
             {
-                ErrorHandling.LogInformation(ErrorHandling.Severity.Debug, "EndpoingEngingGate.RequestParser: " + functionName);
+                ErrorHandling.LogInformation(ErrorHandling.Severity.Debug, "EndpointEngineGate.RequestParser: " + functionName);
 
                 switch (functionName)
                 {
@@ -156,7 +156,7 @@ namespace Dorneria.Desktop.Core
                 // the front end always receives a parseable answer.
                 Trace.WriteLine(rawException);
 
-                // 1. Exception message must not contain new lines or double quotes, and its backslashes are doubled, so we format the output
+                // Exception message must not contain new lines or double quotes, and its backslashes are doubled, so we format the output
                 String rawExceptionMessage = rawException.Message.Replace("\\", "\\\\").Replace("\r\n", " ").Replace("\n", " ").Replace("\"", "'");
 
                 // Built by hand, so only the replacements above keep the message from breaking
