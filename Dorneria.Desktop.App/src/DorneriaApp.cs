@@ -70,24 +70,22 @@ namespace Dorneria.Desktop.App
             }
 
             version = $"v{version} {deployment}";
-            var rd = new ApplicationSettings
+            return new ApplicationSettings
             {
                 valneVexUrl = Settings.Default.ValnevexUrl,
                 version = version
             };
-            return rd;
         }
 
         internal static SessionSettings GetProfile()
         {
-            var rd = new SessionSettings
+            return new SessionSettings
             {
                 isThinClient = IsThinClient,
                 isLoggedIn = Session.IsLoggedIn,
                 userName = Session?.Credentials?.userName,
                 skin = skin
             };
-            return rd;
         }
         #endregion
     }

@@ -55,8 +55,7 @@ namespace Dorneria.Desktop.App
 
         static string GetLoginStaticTexts()
         {
-            ResourceManager rm;
-            rm = SelectResourceManagerFromUserProfile();
+            ResourceManager rm = SelectResourceManagerFromUserProfile();
 
             // The translated strings are placed between quotes without escaping, so a translation
             // that contains a double quote or a backslash yields JSON the page cannot parse.
@@ -98,8 +97,7 @@ namespace Dorneria.Desktop.App
 
         static string GetRemoteResourcesStaticTexts()
         {
-            ResourceManager rm;
-            rm = SelectResourceManagerFromUserProfile();
+            ResourceManager rm = SelectResourceManagerFromUserProfile();
 
             var sAssembled = string.Format(
                            "\"remoteresources\" : \"{0}\", " +
@@ -113,8 +111,7 @@ namespace Dorneria.Desktop.App
 
         static string GetLogOffStaticTexts()
         {
-            ResourceManager rm;
-            rm = SelectResourceManagerFromUserProfile();
+            ResourceManager rm = SelectResourceManagerFromUserProfile();
 
             string sAssembled = string.Format(
                       "\"loglbl\" : \"{0}\", " +
@@ -134,8 +131,7 @@ namespace Dorneria.Desktop.App
 
         static string SupportStaticTexts()
         {
-            ResourceManager rm;
-            rm = SelectResourceManagerFromUserProfile();
+            ResourceManager rm = SelectResourceManagerFromUserProfile();
 
             var sAssembled = string.Format(
                           "\"supporttitle\" : \"{0}\", " +
@@ -151,8 +147,7 @@ namespace Dorneria.Desktop.App
 
         static string HealthChecksStaticTexts()
         {
-            ResourceManager rm;
-            rm = SelectResourceManagerFromUserProfile();
+            ResourceManager rm = SelectResourceManagerFromUserProfile();
 
             var sAssembled = string.Format(
                     "\"networktest\" : \"{0}\", " +
@@ -182,8 +177,7 @@ namespace Dorneria.Desktop.App
 
         static string BaseStaticTexts()
         {
-            ResourceManager rm;
-            rm = SelectResourceManagerFromUserProfile();
+            ResourceManager rm = SelectResourceManagerFromUserProfile();
 
             // The keys on the left are what the page script reads; renaming one here breaks the
             // page even though the build still succeeds.
@@ -204,8 +198,7 @@ namespace Dorneria.Desktop.App
 
         static string NetworkStaticTexts()
         {
-            ResourceManager rm;
-            rm = SelectResourceManagerFromUserProfile();
+            ResourceManager rm = SelectResourceManagerFromUserProfile();
 
             // "password", "password2" and "password3" map to three different resource ids, so
             // their order in the argument list matters; swapping two arguments swaps labels on the

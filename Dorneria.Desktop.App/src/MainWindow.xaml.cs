@@ -336,12 +336,11 @@ namespace Dorneria.Desktop.App
             var szLocalAppData = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + '\\' + "SelviFen LLC\\SelviFen\\Logos\\";
             System.IO.Directory.CreateDirectory(szLocalAppData);
 
-            string urlImage = szImageURL;
             using (var client = new HttpClient())
             {
                 try
                 {
-                    var data = await client.GetByteArrayAsync(urlImage);
+                    var data = await client.GetByteArrayAsync(szImageURL);
                     System.IO.File.WriteAllBytes(szLocalAppData + "\\full-logo.svg", data);
                 }
                 catch (Exception ex)
@@ -463,8 +462,7 @@ namespace Dorneria.Desktop.App
         /// </summary>
         public void OrphanThreadsCleanup()
         {
-            var newId = Guid.NewGuid();
-            windowId = newId.ToString();
+            windowId = Guid.NewGuid().ToString();
             persistentAsyncCalls.Clear();
             var removedCall = new KeyValuePair<string, string>();
             while (transientAsyncCalls.Count > 0) transientAsyncCalls.TryDequeue(out removedCall);

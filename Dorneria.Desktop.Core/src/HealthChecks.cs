@@ -233,7 +233,7 @@ namespace Dorneria.Desktop.Core
 
                             // The test payload is counted as 8000 kilobits, so speed is that over
                             // milliseconds, for example 4000 ms gives 2.0; above 1.0 passes.
-                            double downloadSpeed = 8000.0 / (Convert.ToDouble(downloadTime));
+                            double downloadSpeed = 8000.0 / downloadTime;
                             downloadSpeed = Math.Round(downloadSpeed, 2);
                             if (downloadSpeed > 1.0)
                             {
@@ -302,7 +302,7 @@ namespace Dorneria.Desktop.Core
                         Int32 uploadTime = 1000 * ((totalRequestTime.Minutes * 60) + totalRequestTime.Seconds) + totalRequestTime.Milliseconds;
                         // The same 8000 payload constant as the download test is used, with a pass
                         // threshold of 0.30.
-                        double uploadSpeed = 8000.0 / (Convert.ToDouble(uploadTime));
+                        double uploadSpeed = 8000.0 / uploadTime;
                         uploadSpeed = Math.Round(uploadSpeed, 2);
                         if (uploadSpeed > 0.30)
                         {

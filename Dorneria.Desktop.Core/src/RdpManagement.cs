@@ -63,8 +63,7 @@ namespace Dorneria.Desktop.Core
             }
             catch (WebException ex)
             {
-                var message = ex.Message;
-                throw new WebException("The public key could not be loaded: " + message, ex);
+                throw new WebException("The public key could not be loaded: " + ex.Message, ex);
             }
 
         }
@@ -76,7 +75,7 @@ namespace Dorneria.Desktop.Core
             var bytesWritten = 0;
             var sb = new StringBuilder();
             var plainBytes = _encoder.GetBytes(data);
-            var encryptedBytes = rsa.Encrypt(plainBytes, false).ToArray();
+            var encryptedBytes = rsa.Encrypt(plainBytes, false);
             var totalBytes = encryptedBytes.Count();
             foreach (var b in encryptedBytes)
             {
@@ -95,12 +94,11 @@ namespace Dorneria.Desktop.Core
             var szLocalAppData = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\OmnixIT INC\QualaRen\Logos\";
             System.IO.Directory.CreateDirectory(szLocalAppData);
 
-            string imageUrl = szImageURL;
             using (HttpClient client = new HttpClient())
             {
                 try
                 {
-                    byte[] imageBytes = await client.GetByteArrayAsync(imageUrl);
+                    byte[] imageBytes = await client.GetByteArrayAsync(szImageURL);
                     System.IO.File.WriteAllBytes(szLocalAppData + @"\full-logo.svg", imageBytes);
                 }
                 catch (Exception ex)
@@ -161,7 +159,7 @@ namespace Dorneria.Desktop.Core
             }
             catch (CryptographicException ex)
             {
-                return ex.Message.ToString();
+                return ex.Message;
             }
         }
         public static string ConvBytesToString(Byte[] bytes)
@@ -175,8 +173,7 @@ namespace Dorneria.Desktop.Core
         }
         public static void DoMfaEnrollment()
         {
-            String urlAddress = null;
-            urlAddress = "https://mfa.portal.example/mfa/";
+            String urlAddress = "https://mfa.portal.example/mfa/";
             ProcessStartInfo sInfo = new ProcessStartInfo(urlAddress);
             sInfo.UseShellExecute = true;
             Process.Start(sInfo);
@@ -185,7 +182,7 @@ namespace Dorneria.Desktop.Core
         {
             var ipAddress = GetLocalIPAddress();
             var OSVersion = Environment.OSVersion.ToString();
-            var ComputerName = Environment.MachineName.ToString();
+            var ComputerName = Environment.MachineName;
             bHasCollections = false;
             diRDPCollections.Clear();
             string szRDPCollectionOption = "";
@@ -502,11 +499,10 @@ namespace Dorneria.Desktop.Core
             {
 
             }
-            var ss = SearchForBroker(szRDPFileString);
             try
             {
-                oMsRdpClientShell.MsRdpWorkspace3.StartWorkspaceEx(ss, ss, ss, Session.Credentials.fullQualifiedUsername, Session.Credentials.password, null, 240, 0);
-                oMsRdpClientShell.MsRdpWorkspace3.OnAuthenticated(ss, Session.Credentials.fullQualifiedUsername);
+                oMsRdpClientShell.MsRdpWorkspace3.StartWorkspaceEx(BrokerConnectionString, BrokerConnectionString, BrokerConnectionString, Session.Credentials.fullQualifiedUsername, Session.Credentials.password, null, 240, 0);
+                oMsRdpClientShell.MsRdpWorkspace3.OnAuthenticated(BrokerConnectionString, Session.Credentials.fullQualifiedUsername);
                 oMsRdpClientShell.Launch();
             }
             catch (Exception ex)

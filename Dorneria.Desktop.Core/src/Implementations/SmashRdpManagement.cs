@@ -111,7 +111,7 @@ namespace Dorneria.Desktop.Core.Implementations
                 var resources = Task.Run(() => client.GetStringAsync(rdpPage));
                 Task.WhenAll(new[] { login, resources });
 
-                string rdpHtml = resources.Result.ToString();
+                string rdpHtml = resources.Result;
                 login.Dispose();
                 resources.Dispose();
                 Thread.Sleep(1000);
