@@ -104,9 +104,9 @@ namespace Dorneria.Desktop.Core.Declarations
                 userAssignedResources = new Dictionary<string, UserHardwareStacks>();
                 // The response is a JSON array of rawResourcesInfo. On failure it contains
                 // "exceptionOccurred"; that case is logged and leaves no resources.
-                string getGatewayInfo = ValneVexGate.RequestParser("getRemoteResources", loginData.fullQualifiedUsername);
+                string remoteResourcesJson = ValneVexGate.RequestParser("getRemoteResources", loginData.fullQualifiedUsername);
 
-                if (getGatewayInfo.Contains("exceptionOccurred"))
+                if (remoteResourcesJson.Contains("exceptionOccurred"))
                 {
                     string[] requestDetails = { "functionName = getRemoteResources", "requestParameters = ", loginData.fullQualifiedUsername };
                     ErrorHandling.LogInformation(ErrorHandling.Severity.Error,
@@ -117,7 +117,7 @@ namespace Dorneria.Desktop.Core.Declarations
                 var userResourcesResult = new List<rawResourcesInfo>();
                 // This block does not need to call async
                 JavaScriptSerializer serializer = new JavaScriptSerializer();
-                userResourcesResult = serializer.Deserialize<List<rawResourcesInfo>>(getGatewayInfo);
+                userResourcesResult = serializer.Deserialize<List<rawResourcesInfo>>(remoteResourcesJson);
 
                 foreach (var resource in userResourcesResult)
                 {

@@ -121,16 +121,16 @@ namespace Dorneria.Desktop.Core.Implementations
         /// </summary>
         public static uint GetIdleTime()
         {
-            LASTINPUTINFO lastInPut = new LASTINPUTINFO();
+            LASTINPUTINFO lastInput = new LASTINPUTINFO();
             // GetLastInputInfo requires cbSize to equal the struct size (8 bytes: two 32-bit
             // fields), otherwise the call fails.
-            lastInPut.cbSize = (uint)Marshal.SizeOf(lastInPut);
-            GetLastInputInfo(ref lastInPut);
+            lastInput.cbSize = (uint)Marshal.SizeOf(lastInput);
+            GetLastInputInfo(ref lastInput);
 
             // Both values are 32-bit millisecond tick counts. Unsigned subtraction stays correct
             // across the roughly 49.7-day wraparound. For example, a tick count of 5 minus a
             // dwTime of 4294967291 gives 10 ms.
-            return ((uint)Environment.TickCount - lastInPut.dwTime);
+            return ((uint)Environment.TickCount - lastInput.dwTime);
         }
         public static long GetTickCount()
         {

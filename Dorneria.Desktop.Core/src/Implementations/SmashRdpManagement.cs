@@ -32,7 +32,7 @@ namespace Dorneria.Desktop.Core.Implementations
             public List<UserRemoteResources> resources { get; set; }
         }
 
-        public static ConnectionsInformation loadRdpCacheAsync(string baseUrl, string userPrincipalName, string password)
+        public static ConnectionsInformation loadRdpCache(string baseUrl, string userPrincipalName, string password)
         {
             return load(baseUrl, userPrincipalName, password, 0);
         }
