@@ -5,7 +5,7 @@ namespace Dorneria.Desktop.Core.Declarations
     /// </summary>
     public class ConnectivityTest
     {
-        public string result { get; set; } // SUCCESS or FAILED
+        public string result { get; set; } // "passed test", "warning test" or "failed test"
         public string notes { get; set; }
     }
 }
